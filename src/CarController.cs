@@ -262,10 +262,10 @@ public class CarController : MonoBehaviour
 
     public virtual void EngineSound()
     {
-        // gear ends at the first gear whose limit is above currentSpeed. If no gear limit is above
-        // the speed, gear equals gearRatio.Length and the next-gear lookup goes past the array.
+        // gear ends at the first gear whose limit is above currentSpeed, or at the top gear, whose
+        // band carries on past its limit.
         var gear = 0;
-        for (; gear < gearRatio.Length; gear++)
+        for (; gear < gearRatio.Length - 1; gear++)
         {
             if (gearRatio[gear] > currentSpeed) // 現在の速度を超えるギアが出るまでの個数をgearに格納
                 break;
