@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static readonly List<GameObject> scene = new List<GameObject>();
+        internal static readonly List<GameObject> scene = new List<GameObject>();
 
         // A copy of the GameObject with copies of its components, entered into the scene.
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
@@ -33,11 +33,6 @@ namespace UnityEngine
         {
             return scene.ToArray().SelectMany(g => g.components.OfType<T>()).ToArray();
         }
-
-        internal static void Enter(GameObject gameObject)
-        {
-            scene.Add(gameObject);
-        }
     }
 
     public class GameObject : Object
@@ -51,7 +46,7 @@ namespace UnityEngine
         {
             this.name = name;
             transform = AddComponent<Transform>();
-            Enter(this);
+            scene.Add(this);
         }
 
         public T AddComponent<T>() where T : Component, new()
