@@ -13,14 +13,6 @@ public class CarTests
             Drive.Step(line);
     }
 
-    // Smoke and screech of a wheel, as "11", "00".
-    private static string Skid(WheelCollider wheel)
-    {
-        var skidding = wheel.GetComponent<Skidding>();
-        return (skidding.skidSmoke.GetComponent<ParticleEmitter>().emit ? "1" : "0") +
-            (skidding.SkidObj.GetComponent<AudioSource>().isPlaying ? "1" : "0");
-    }
-
     private static int Effects(string name)
     {
         return Object.FindObjectsOfType<DestroyTimer>().Count(e => name == null || e.gameObject.name == name);
@@ -192,17 +184,13 @@ public class CarTests
     public void WheelsSkidOnLaunchAndInHardTurns()
     {
         var car = Drive.Build(false);
-        Drive.Step("z");
+        var launch = Drive.Step("z");
         Assert.Equal(car.WheelRL.transform.position.y - 0.4f, car.WheelRL.GetComponent<Skidding>().skidSmoke.transform.position.y, 3);
-        Assert.Equal("11", Skid(car.WheelRL));
-        Assert.Equal("11", Skid(car.WheelRR));
-        Assert.Equal("00", Skid(car.WheelFL));
-        Steps("z", 60);
-        Assert.Equal("00", Skid(car.WheelRL));
-        Drive.Step("z right");
-        Assert.Equal("11", Skid(car.WheelFL));
-        Drive.Step("z");
-        Assert.Equal("00", Skid(car.WheelFL));
+        Assert.Contains("smoke=0011 screech=0011", launch);
+        Steps("z", 59);
+        Assert.Contains("smoke=0000 screech=0000", Drive.Step("z"));
+        Assert.Contains("smoke=1111 screech=1111", Drive.Step("z right"));
+        Assert.Contains("smoke=0000 screech=0000", Drive.Step("z"));
     }
 
     [Fact]
