@@ -49,6 +49,7 @@ public class Skidding : MonoBehaviour
                 skidON = true;
             }
 
+            SkidObj.GetComponent<Renderer>().enabled = true;
             skidSmoke.GetComponent<ParticleEmitter>().emit = true;
         }
         else

@@ -186,11 +186,11 @@ public class CarTests
         var car = Drive.Build(false);
         var launch = Drive.Step("z");
         Assert.Equal(car.WheelRL.transform.position.y - 0.4f, car.WheelRL.GetComponent<Skidding>().skidSmoke.transform.position.y, 3);
-        Assert.Contains("smoke=0011 screech=0011", launch);
+        Assert.Contains("smoke=0011 screech=0011 marks=0011", launch);
         Steps("z", 59);
-        Assert.Contains("smoke=0000 screech=0000", Drive.Step("z"));
-        Assert.Contains("smoke=1111 screech=1111", Drive.Step("z right"));
-        Assert.Contains("smoke=0000 screech=0000", Drive.Step("z"));
+        Assert.Contains("smoke=0000 screech=0000 marks=0000", Drive.Step("z"));
+        Assert.Contains("smoke=1111 screech=1111 marks=1111", Drive.Step("z right"));
+        Assert.Contains("smoke=0000 screech=0000 marks=0000", Drive.Step("z"));
     }
 
     [Fact]
