@@ -163,6 +163,11 @@ public class CarController : MonoBehaviour
         // モータートルクが掛かっていない時はブレーキを効かせて減速する
         if (Sp == 0 && Bp == 0)
         {
+            // No pedal: the motor and front brakes let go, and the rear brakes alone slow the car.
+            WheelRL.motorTorque = 0;
+            WheelRR.motorTorque = 0;
+            WheelFL.brakeTorque = 0;
+            WheelFR.brakeTorque = 0;
             WheelRL.brakeTorque = decelerationSpeed;
             WheelRR.brakeTorque = decelerationSpeed;
         }

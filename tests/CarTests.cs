@@ -33,6 +33,10 @@ public class CarTests
         Drive.Step("");
         Assert.Equal(40, car.WheelRL.brakeTorque);
         Assert.Equal(40, car.WheelRR.brakeTorque);
+        Assert.Equal(0, car.WheelRL.motorTorque);
+        Assert.Equal(0, car.WheelRR.motorTorque);
+        Assert.Equal(0, car.WheelFL.brakeTorque);
+        Assert.Equal(0, car.WheelFR.brakeTorque);
     }
 
     [Fact]
