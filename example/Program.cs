@@ -117,16 +117,21 @@ public class Drive
         GUI.drawn.Clear();
         GUI.rotation = 0;
         Send(Live(), "OnGUI");
-        var wheels = Wheels();
         return string.Format(CultureInfo.InvariantCulture,
-            "t={0:0.00} speed={1} torque={2} fbrake={3} rbrake={4} steer={5:0.##} pitch={6:0.###} needle={7:0.##} down={8} body={9:0.0000} smoke={10} screech={11} marks={14} effects={12} hp={13}",
+            "t={0:0.00} speed={1} torque={2} fbrake={3} rbrake={4} steer={5:0.##} pitch={6:0.###} needle={7:0.##} down={8} body={9:0.0000} smoke={10} screech={11} marks={12} effects={13} hp={14}",
             Time.time, car.currentSpeed, car.WheelRL.motorTorque, car.WheelFL.brakeTorque, car.WheelRL.brakeTorque,
             car.WheelFL.steerAngle, car.GetComponent<AudioSource>().pitch, GUI.drawn.Last().angle, body.force.magnitude,
             Object.FindObjectsOfType<CarBodyVibrate>()[0].transform.localPosition.y,
-            string.Concat(wheels.Select(w => w.GetComponent<Skidding>().skidSmoke.GetComponent<ParticleEmitter>().emit ? 1 : 0)),
-            string.Concat(wheels.Select(w => w.GetComponent<Skidding>().SkidObj.GetComponent<AudioSource>().isPlaying ? 1 : 0)),
-            Object.FindObjectsOfType<DestroyTimer>().Length, car.Hpoint,
-            string.Concat(wheels.Select(w => w.GetComponent<Skidding>().SkidObj.GetComponent<Renderer>().enabled ? 1 : 0)));
+            PerWheel(s => s.skidSmoke.GetComponent<ParticleEmitter>().emit),
+            PerWheel(s => s.SkidObj.GetComponent<AudioSource>().isPlaying),
+            PerWheel(s => s.SkidObj.GetComponent<Renderer>().enabled),
+            Object.FindObjectsOfType<DestroyTimer>().Length, car.Hpoint);
+    }
+
+    // One digit a wheel, FL FR RL RR: 1 where its Skidding shows the state.
+    private static string PerWheel(Func<Skidding, bool> state)
+    {
+        return string.Concat(Wheels().Select(w => state(w.GetComponent<Skidding>()) ? 1 : 0));
     }
 
     private static WheelCollider[] Wheels()
