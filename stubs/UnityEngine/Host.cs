@@ -131,11 +131,3 @@ namespace UnityEngine
         public bool emit;
     }
 }
-
-namespace UnityScript.Lang
-{
-    // An empty namespace is not emitted, so `using UnityScript.Lang;` needs one type in it.
-    internal class Placeholder
-    {
-    }
-}
