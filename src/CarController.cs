@@ -52,14 +52,10 @@ public class CarController : MonoBehaviour
         sw = Screen.width;
         sh = Screen.height;
         // Lowers the centre of mass and centres it along z, to make rollovers less likely.
-        var y = -1.9f;
-        var c = GetComponent<Rigidbody>().centerOfMass;
-        c.y = y;
-        GetComponent<Rigidbody>().centerOfMass = c;
-        var x = 0;
-        var v = GetComponent<Rigidbody>().centerOfMass;
-        v.z = x;
-        GetComponent<Rigidbody>().centerOfMass = v;
+        var centerOfMass = GetComponent<Rigidbody>().centerOfMass;
+        centerOfMass.y = -1.9f;
+        centerOfMass.z = 0;
+        GetComponent<Rigidbody>().centerOfMass = centerOfMass;
         SetValues();
         // A stored value of 0 means not set, so the inspector default is kept. Missing keys also
         // return 0.
@@ -101,14 +97,12 @@ public class CarController : MonoBehaviour
         WheelRRTrans.Rotate((WheelRR.rpm / 60) * 360 * Time.deltaTime, 0, 0);
         // Copies the collider steer angle into the wheel mesh yaw, correcting by the mesh's own z
         // angle.
-        var v1 = WheelFL.steerAngle - WheelFLTrans.localEulerAngles.z;
-        var v2 = WheelFLTrans.localEulerAngles;
-        v2.y = v1;
-        WheelFLTrans.localEulerAngles = v2;
-        var v3 = WheelFR.steerAngle - WheelFRTrans.localEulerAngles.z;
-        var v4 = WheelFRTrans.localEulerAngles;
-        v4.y = v3;
-        WheelFRTrans.localEulerAngles = v4;
+        var frontLeftAngles = WheelFLTrans.localEulerAngles;
+        frontLeftAngles.y = WheelFL.steerAngle - frontLeftAngles.z;
+        WheelFLTrans.localEulerAngles = frontLeftAngles;
+        var frontRightAngles = WheelFRTrans.localEulerAngles;
+        frontRightAngles.y = WheelFR.steerAngle - frontRightAngles.z;
+        WheelFRTrans.localEulerAngles = frontRightAngles;
         // Must run after the spin above, because it overwrites wheel mesh positions and also
         // recounts hitON.
         WheelPosition();
@@ -199,8 +193,8 @@ public class CarController : MonoBehaviour
     {
         // hit is reused by every raycast, so each hitON check reads the result of the raycast just
         // above it.
-        RaycastHit hit = default(RaycastHit);
-        var wheelpos = default(Vector3);
+        RaycastHit hit;
+        Vector3 wheelpos;
         hitON = 0;
         // フロント左
         if (Physics.Raycast(WheelFL.transform.position, -WheelFL.transform.up, out hit, WheelFL.radius + WheelFL.suspensionDistance))
@@ -246,22 +240,18 @@ public class CarController : MonoBehaviour
     /// </summary>
     public virtual void SetSlip(float currentForwardFriction, float currentSidewayFriction)
     {
-        var c = currentForwardFriction;
-        var v1 = WheelRR.forwardFriction;
-        v1.stiffness = c;
-        WheelRR.forwardFriction = v1;
-        var v2 = currentForwardFriction;
-        var v3 = WheelRL.forwardFriction;
-        v3.stiffness = v2;
-        WheelRL.forwardFriction = v3;
-        var x1 = currentSidewayFriction;
-        var v4 = WheelRR.sidewaysFriction;
-        v4.stiffness = x1;
-        WheelRR.sidewaysFriction = v4;
-        var x2 = currentSidewayFriction;
-        var v5 = WheelRL.sidewaysFriction;
-        v5.stiffness = x2;
-        WheelRL.sidewaysFriction = v5;
+        var forwardRR = WheelRR.forwardFriction;
+        forwardRR.stiffness = currentForwardFriction;
+        WheelRR.forwardFriction = forwardRR;
+        var forwardRL = WheelRL.forwardFriction;
+        forwardRL.stiffness = currentForwardFriction;
+        WheelRL.forwardFriction = forwardRL;
+        var sidewaysRR = WheelRR.sidewaysFriction;
+        sidewaysRR.stiffness = currentSidewayFriction;
+        WheelRR.sidewaysFriction = sidewaysRR;
+        var sidewaysRL = WheelRL.sidewaysFriction;
+        sidewaysRL.stiffness = currentSidewayFriction;
+        WheelRL.sidewaysFriction = sidewaysRL;
     }
 
     public virtual void EngineSound()
