@@ -16,15 +16,13 @@ public class Skidding : MonoBehaviour
 
     public virtual void Start()
     {
-        var ttc = true;
         // Places the smoke emitter at the wheel and smokeDepth below it.
         skidSmoke.transform.position = transform.position;
-        var v1 = skidSmoke.transform.position.y - smokeDepth;
-        var v2 = skidSmoke.transform.position;
-        v2.y = v1;
-        skidSmoke.transform.position = v2;
+        var smokePosition = skidSmoke.transform.position;
+        smokePosition.y -= smokeDepth;
+        skidSmoke.transform.position = smokePosition;
         SkidObj.GetComponent<Renderer>().enabled = false;
-        if (SkidObj.GetComponent<AudioSource>().enabled == ttc)
+        if (SkidObj.GetComponent<AudioSource>().enabled)
             audioIN = true;
         else
             audioIN = false;
@@ -32,19 +30,18 @@ public class Skidding : MonoBehaviour
 
     public virtual void Update()
     {
-        var g = true;
-        var hit = new WheelHit();
+        WheelHit hit;
         transform.GetComponent<WheelCollider>().GetGroundHit(out hit);
         currentFrictionValue = Mathf.Abs(hit.sidewaysSlip);
         var rpm = transform.GetComponent<WheelCollider>().rpm;
         // && binds before ||, so a large sideways slip skids on its own. The low-rpm case needs
         // all of these: rpm under 300, accelerator held, rear wheel, and wheel on the ground.
-        if (skidAt <= currentFrictionValue || rpm < 300 && CarObj.transform.root.GetComponent<CarController>().Sp == 1 && rearWheel == g && hit.collider != null)
+        if (skidAt <= currentFrictionValue || rpm < 300 && CarObj.transform.root.GetComponent<CarController>().Sp == 1 && rearWheel && hit.collider != null)
         {
             // skidON makes the screech start once per skid instead of restarting every frame.
             if (!skidON)
             {
-                if (audioIN == g)
+                if (audioIN)
                     SkidObj.GetComponent<AudioSource>().Play();
                 skidON = true;
             }
@@ -55,7 +52,7 @@ public class Skidding : MonoBehaviour
         else
         {
             SkidObj.GetComponent<Renderer>().enabled = false;
-            if (audioIN == g)
+            if (audioIN)
                 SkidObj.GetComponent<AudioSource>().Stop();
             skidON = false;
             skidSmoke.GetComponent<ParticleEmitter>().emit = false;
