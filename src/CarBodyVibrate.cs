@@ -14,10 +14,9 @@ public class CarBodyVibrate : MonoBehaviour
     public virtual void FixedUpdate()
     {
         // Height stays within 0.8653848 ± 0.02; the sine repeats about every 0.21 s.
-        var b = 0.8653848f + Mathf.Sin(Time.time * 30) * 0.02f;
-        var v = transform.localPosition;
-        v.y = b;
-        transform.localPosition = v;
+        var position = transform.localPosition;
+        position.y = 0.8653848f + Mathf.Sin(Time.time * 30) * 0.02f;
+        transform.localPosition = position;
     }
 
     public virtual void Main()
